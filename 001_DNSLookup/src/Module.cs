@@ -2,6 +2,7 @@
 
 using System;
 using System.Runtime.CompilerServices;
+using System.Runtime.InteropServices;
 using System.Security;
 
 /// <summary>
@@ -22,7 +23,7 @@ internal static unsafe class Module
     [SuppressUnmanagedCodeSecurity]
     public static extern ushort* _itow(int p0, ushort* p1, int p2);
 
-    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [DllImport("dnsapi.dll", ExactSpelling = true)]
     [SuppressUnmanagedCodeSecurity]
     public static extern int DnsQuery_W(ushort* p0, ushort p1, uint p2, _IP4_ARRAY* p3, _DnsRecord** p4, void** p5);
 
@@ -68,6 +69,92 @@ internal static unsafe class Module
         *(int*)((nint)cdns + 4) = 1;
         *(int*)cdns = 0;
         return cdns;
+    }
+
+    /// <summary>
+    /// Points the cursor at the first record of the given type from records on, and fills the
+    /// buffer from it; false when there is none.
+    /// </summary>
+    public static bool CDNS_Lookup(CDNS* cdns, _DnsRecord* records, ushort type)
+    {
+        while (records != null && records->wType != type)
+        {
+            records = records->pNext;
+        }
+        cdns->pCurrent = records;
+        if (records == null)
+        {
+            return false;
+        }
+        CDNS_Fill((byte*)cdns, records);
+        return true;
+    }
+
+    [return: MarshalAs(UnmanagedType.U1)]
+    public static bool CDNS_MoveNext(CDNS* cdns)
+    {
+        _DnsRecord* current = cdns->pCurrent;
+        return current != null && CDNS_Lookup(cdns, current->pNext, current->wType);
+    }
+
+    private static void CDNS_Fill(byte* cdns, _DnsRecord* record)
+    {
+        _DnsRecordData* data = &record->Data;
+        switch (record->wType)
+        {
+            case 1:
+                CDNS_SetText(cdns + 8, 20, new System.Net.IPAddress(data->A).ToString());
+                break;
+            case 14:
+            case 17:
+                CDNS_SetText(cdns + 562, 256, new string(data->MINFO.pNameMailbox));
+                CDNS_SetText(cdns + 1074, 256, new string(data->MINFO.pNameErrorsMailbox));
+                break;
+            case 15:
+            case 18:
+            case 21:
+                CDNS_SetText(cdns + 48, 128, new string(data->MX.pNameExchange));
+                *(ushort*)(cdns + 304) = data->MX.wPreference;
+                break;
+            case 6:
+                CDNS_SetText(cdns + 1586, 256, new string(data->SOA.pNamePrimaryServer));
+                CDNS_SetText(cdns + 2098, 512, new string(data->SOA.pNameAdministrator));
+                *(uint*)(cdns + 3124) = data->SOA.dwSerialNo;
+                *(uint*)(cdns + 3128) = data->SOA.dwRefresh;
+                *(uint*)(cdns + 3132) = data->SOA.dwRetry;
+                *(uint*)(cdns + 3136) = data->SOA.dwExpire;
+                *(uint*)(cdns + 3140) = data->SOA.dwDefaultTtl;
+                break;
+            case 33:
+                CDNS_SetText(cdns + 3144, 1024, new string(data->SRV.pNameTarget));
+                *(ushort*)(cdns + 5192) = data->SRV.wPriority;
+                *(ushort*)(cdns + 5194) = data->SRV.wWeight;
+                *(ushort*)(cdns + 5196) = data->SRV.wPort;
+                break;
+            case 11:
+                CDNS_SetText(cdns + 5198, 20, new System.Net.IPAddress(data->WKS.IpAddress).ToString());
+                cdns[5238] = data->WKS.chProtocol;
+                cdns[5239] = data->WKS.BitMask[0];
+                break;
+            default:
+                // PTR, NS, CNAME, MB, MD, MF, MG and MR: one name.
+                CDNS_SetText(cdns + 306, 128, new string(data->pNameHost));
+                break;
+        }
+    }
+
+    /// <summary>
+    /// Writes text, cut to fit, as a null-terminated string into a slot of slotChars characters
+    /// (the work of wcscpy, whose native body Mono lacks).
+    /// </summary>
+    private static void CDNS_SetText(byte* slot, int slotChars, string text)
+    {
+        int length = Math.Min(text.Length, slotChars - 1);
+        for (int i = 0; i < length; i++)
+        {
+            ((char*)slot)[i] = text[i];
+        }
+        ((char*)slot)[length] = '\0';
     }
 
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]

@@ -1,3 +1,4 @@
+using System;
 using System.Runtime.InteropServices;
 
 namespace DNSLookup
@@ -9,6 +10,41 @@ namespace DNSLookup
 	/// </summary>
 	public class DNS
 	{
+		public unsafe DNS()
+		{
+			CDNS* cdns = (CDNS*)Marshal.AllocHGlobal(sizeof(CDNS));
+			*cdns = default(CDNS);
+			this.m_pCDNS = Module.CDNS_Construct(cdns);
+		}
+
+		unsafe ~DNS()
+		{
+			Marshal.FreeHGlobal((IntPtr)this.m_pCDNS);
+		}
+
+		/// <summary>
+		/// Queries the records of one type for name and makes the first of them current; throws
+		/// when the query fails or the answer holds no record of that type.
+		/// </summary>
+		public unsafe void Lookup(string name, RecordType type)
+		{
+			_DnsRecord* records = null;
+			int status;
+			fixed (char* pName = name)
+			{
+				// 0 is DNS_QUERY_STANDARD; no server list, so the resolver's own servers are asked.
+				status = Module.DnsQuery_W((ushort*)pName, (ushort)type, 0, null, &records, null);
+			}
+			if (status != 0)
+			{
+				throw new Exception("DNS query of " + type + " records for " + name + " failed with status " + status);
+			}
+			if (!Module.CDNS_Lookup(this.m_pCDNS, records, (ushort)type))
+			{
+				throw new Exception("DNS answer for " + name + " has no " + type + " record");
+			}
+		}
+
 		/// <summary>
 		/// U1 marshalling maps the native one-byte bool so the result matches the native true or
 		/// false.
