@@ -49,7 +49,7 @@ namespace PreventFakeEmails
 		private System.Windows.Forms.Button buttonAddAccount;
 		private System.Windows.Forms.Button buttonDeleteAccount;
 		private System.Windows.Forms.NotifyIcon notifyIcon;
-		private System.Windows.Forms.TextBox textBoxResult;
+		private ExtendedControls.TextBoxExtended textBoxResult;
 		private System.Windows.Forms.Button buttonDeleteSavedAnonymousLetters;
 		private System.Windows.Forms.Button buttonDeleteLogFile;
 		private System.Windows.Forms.NumericUpDown numericUpDown;
@@ -115,8 +115,6 @@ namespace PreventFakeEmails
 			flagIsWindowIsOnTheTop=false;
 			this.WindowState=System.Windows.Forms.FormWindowState.Minimized;
 			this.ShowInTaskbar=false;
-			
-			LoadAndInitAtTheBegginingOfTheProgram();
 
 			timerRefresh.Interval=(int)this.numericUpDown.Value*60000;
 			timerRefresh.Start();
@@ -155,7 +153,7 @@ namespace PreventFakeEmails
 			this.buttonAddAccount = new System.Windows.Forms.Button();
 			this.buttonDeleteAccount = new System.Windows.Forms.Button();
 			this.notifyIcon = new System.Windows.Forms.NotifyIcon(this.components);
-			this.textBoxResult = new System.Windows.Forms.TextBox();
+			this.textBoxResult = new ExtendedControls.TextBoxExtended();
 			this.comboBoxTrustedSenders = new System.Windows.Forms.ComboBox();
 			this.labelTrustedSenders = new System.Windows.Forms.Label();
 			this.buttonAddTrustedSendersToFile = new System.Windows.Forms.Button();
@@ -422,6 +420,13 @@ namespace PreventFakeEmails
 			Application.Run(new PreventFakeEmails ());
 		}
 
+		protected override void OnLoad(EventArgs e)
+		{
+			base.OnLoad(e);
+			// Started once the window and its controls exist, so that the start thread never creates them.
+			LoadAndInitAtTheBegginingOfTheProgram();
+		}
+
 		private void LoadAndInitAtTheBegginingOfTheProgram()
 		{
 			textBoxResult.Text="";
@@ -443,8 +448,13 @@ namespace PreventFakeEmails
 		private void LoadAndInitAtTheBegginingOfTheProgram_ThreadProc()
 		{
 			this.timerSystemTrayAnimation.Start();
-			LoadTrustedSendersFromFile();
-			LoadMailAccountsFromFile();
+			// The lists are filled on the window's own thread: under Mono, controls changed from
+			// another thread while they are laid out or shown fail or hang.
+			this.Invoke(new MethodInvoker(delegate
+			{
+				LoadTrustedSendersFromFile();
+				LoadMailAccountsFromFile();
+			}));
 			if(this.listViewExtended.Items.Count>0)
 			{
 				this.buttonCheckNow_ThreadProc_Go();
@@ -453,16 +463,20 @@ namespace PreventFakeEmails
 			{
 				this.textBoxResult.Text+="For successful checking operation you must add at least one email account!\r\n";
 			}
-			this.timerSystemTrayAnimation.Stop();
-			this.notifyIcon.Icon=this.iconSystemTrayAni0;
-			
-			FreeMemoryWhenMinimizeMainForm_MysteryBug();
-			if(flagIsWindowIsOnTheTop)
+			// The window's own thread hides or shows it: from this thread, Mono's Show and Hide wait forever.
+			this.Invoke(new MethodInvoker(delegate
 			{
-				this.Show();
-				this.Activate();
-				Win32Api.ShowWindow(this.Handle, Win32Api.ShowWindowCommands.Restore);
-			}
+				this.timerSystemTrayAnimation.Stop();
+				this.notifyIcon.Icon=this.iconSystemTrayAni0;
+
+				FreeMemoryWhenMinimizeMainForm_MysteryBug();
+				if(flagIsWindowIsOnTheTop)
+				{
+					this.Show();
+					this.Activate();
+					Win32Api.ShowWindow(this.Handle, Win32Api.ShowWindowCommands.Restore);
+				}
+			}));
 			GC.Collect();
 			threadSecond=null;
 		}
@@ -909,16 +923,20 @@ namespace PreventFakeEmails
 			{
 				this.textBoxResult.Text="For successful checking operation you must add at least one email account!\r\n";
 			}
-			this.timerSystemTrayAnimation.Stop();
-			this.notifyIcon.Icon=this.iconSystemTrayAni0;
-			
-			FreeMemoryWhenMinimizeMainForm_MysteryBug();
-			if(flagIsWindowIsOnTheTop)
+			// The window's own thread hides or shows it: from this thread, Mono's Show and Hide wait forever.
+			this.Invoke(new MethodInvoker(delegate
 			{
-				this.Show();
-				this.Activate();
-				Win32Api.ShowWindow(this.Handle, Win32Api.ShowWindowCommands.Restore);
-			}
+				this.timerSystemTrayAnimation.Stop();
+				this.notifyIcon.Icon=this.iconSystemTrayAni0;
+
+				FreeMemoryWhenMinimizeMainForm_MysteryBug();
+				if(flagIsWindowIsOnTheTop)
+				{
+					this.Show();
+					this.Activate();
+					Win32Api.ShowWindow(this.Handle, Win32Api.ShowWindowCommands.Restore);
+				}
+			}));
 			GC.Collect();
 			threadSecond=null;
 		}
