@@ -498,8 +498,9 @@ namespace PreventFakeEmails
 		{
 			if(flagIsWindowIsOnTheTop==true)
 			{
-				this.FreeMemoryWhenMinimizeMainForm_MysteryBug();
+				// ShowInTaskbar first: setting it makes the window anew, which Mono shows again.
 				this.ShowInTaskbar=false;
+				this.FreeMemoryWhenMinimizeMainForm_MysteryBug();
 				flagIsWindowIsOnTheTop=false;
 			}
 			else
