@@ -115,6 +115,9 @@ namespace PreventFakeEmails
 			flagIsWindowIsOnTheTop=false;
 			this.WindowState=System.Windows.Forms.FormWindowState.Minimized;
 			this.ShowInTaskbar=false;
+			
+			// Started once the window and its controls exist, so that the start thread never creates them.
+			this.Load += new System.EventHandler(this.LoadAndInitAtTheBegginingOfTheProgram_Load);
 
 			timerRefresh.Interval=(int)this.numericUpDown.Value*60000;
 			timerRefresh.Start();
@@ -420,10 +423,10 @@ namespace PreventFakeEmails
 			Application.Run(new PreventFakeEmails ());
 		}
 
-		protected override void OnLoad(EventArgs e)
+		private void LoadAndInitAtTheBegginingOfTheProgram_Load(object sender, System.EventArgs e)
 		{
-			base.OnLoad(e);
-			// Started once the window and its controls exist, so that the start thread never creates them.
+			// Once: Mono loads the form again each time it makes its window anew.
+			this.Load -= new System.EventHandler(this.LoadAndInitAtTheBegginingOfTheProgram_Load);
 			LoadAndInitAtTheBegginingOfTheProgram();
 		}
 
