@@ -98,8 +98,11 @@ public class FormTests
 	{
 		using (FormHost host = new FormHost())
 		{
+			host.UI(() => ((TextBox)host.Field("textBoxResult")).Text = "before the click");
 			host.Click("notifyIcon_Click");
+			host.WaitIdle();
 			Assert.True(host.UI(() => host.Form.Visible && host.Form.WindowState == FormWindowState.Normal && host.Form.ShowInTaskbar));
+			Assert.Equal("before the click", host.Result); // the start does not run again
 			host.Click("notifyIcon_Click");
 			Assert.False(host.UI(() => host.Form.Visible));
 		}
