@@ -222,4 +222,21 @@ public class FormTests
 			Assert.False(Directory.Exists("box@test"));
 		}
 	}
+
+	[Fact]
+	public void WebSiteHandsTheAddressToTheBrowserAndTheProgramGoesOn()
+	{
+		using (FormHost host = new FormHost())
+		{
+			// tests/run.sh names tests/browser.sh in BROWSER: it writes the address to browser.txt.
+			host.Click("buttonWebSite_Click");
+			DateTime end = DateTime.Now.AddSeconds(10);
+			while ((!File.Exists("browser.txt") || File.ReadAllText("browser.txt") == "") && DateTime.Now < end)
+			{
+				System.Threading.Thread.Sleep(50);
+			}
+			Assert.Equal("http://preventfakeemails.example\n", File.ReadAllText("browser.txt"));
+			Assert.False(host.UI(() => host.Form.IsDisposed));
+		}
+	}
 }

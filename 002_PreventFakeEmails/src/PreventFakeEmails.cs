@@ -1979,6 +1979,12 @@ namespace PreventFakeEmails
 
 		private void buttonWebSite_Click(object sender, System.EventArgs e)
 		{
+			// Mono's shell execute opens no address: on Unix the desktop's xdg-open gets it.
+			if(Environment.OSVersion.Platform==PlatformID.Unix)
+			{
+				System.Diagnostics.Process.Start("xdg-open", "http://preventfakeemails.example");
+				return;
+			}
 			System.Diagnostics.Process.Start("http://preventfakeemails.example");	
 		}
 	}
