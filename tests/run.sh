@@ -15,7 +15,7 @@ echo "nameserver 127.0.0.1" > "$TEST_STATE/resolv.conf"
 mount --bind "$TEST_STATE/resolv.conf" /etc/resolv.conf
 tests/servers.sh start
 trap 'tests/servers.sh stop; rm -rf "$TEST_STATE"' EXIT
-export DNSAPI_SERVER=127.0.0.1:53 MONO_IOMAP=all http_proxy=http://127.0.0.1:9 POP3_MAILDIR="$TEST_STATE/mail/test" BROWSER="$PWD/tests/browser.sh"
+export DNSAPI_SERVER=127.0.0.1:53 MONO_IOMAP=all MONO_MWF_SCALING=disable http_proxy=http://127.0.0.1:9 POP3_MAILDIR="$TEST_STATE/mail/test" BROWSER="$PWD/tests/browser.sh"
 umask 000
 runner=${NUGET_PACKAGES:-$HOME/.nuget/packages}/xunit.runner.console/2.9.3/tools/net472/xunit.console.exe
 status=0
