@@ -53,6 +53,10 @@ public class FormTests
 			folder = host.Folder;
 		}
 		Assert.DoesNotContain("secret", File.ReadAllText(Path.Combine(folder, "Mail Accounts.ini")));
+		// Its first line holds the public key alone: the private one, which reads the passwords, stays out of it.
+		string key = System.Text.Encoding.ASCII.GetString(Convert.FromBase64String(File.ReadAllLines(Path.Combine(folder, "Mail Accounts.ini"))[0]));
+		Assert.Contains("<Modulus>", key);
+		Assert.DoesNotContain("<D>", key);
 		using (FormHost host = new FormHost(folder))
 		{
 			Assert.Contains("Account(s) from file was decrypted and loaded successfull!", host.Result);

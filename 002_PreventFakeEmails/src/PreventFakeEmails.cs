@@ -36,6 +36,7 @@ namespace PreventFakeEmails
 		private string fileGeoIPDataBase;
 		private string fileIsSpamCurrentLetter;
 		private int intEncryptDecryptKeySizeOnRSA;
+		private string keyContainerMailAccounts;
 		//
 		private System.Threading.Thread threadSecond;
 		private System.Drawing.Icon iconSystemTrayAni0;
@@ -84,6 +85,7 @@ namespace PreventFakeEmails
 			fileGeoIPDataBase="GeoIP.dat";
 			fileIsSpamCurrentLetter="IsSpamCurrentLetter.txt";
 			intEncryptDecryptKeySizeOnRSA=1024;
+			keyContainerMailAccounts="Prevent Fake Emails Mail Accounts";
 			
 			threadSecond=null;
 			try
@@ -623,12 +625,17 @@ namespace PreventFakeEmails
 			StreamReader inputFile=null;
 			try
 			{
-				provEncryptDecryptRSA=new RSACryptoServiceProvider(this.intEncryptDecryptKeySizeOnRSA);
+				provEncryptDecryptRSA=new RSACryptoServiceProvider(this.intEncryptDecryptKeySizeOnRSA, new CspParameters(1, null, this.keyContainerMailAccounts));
 				inputFile=new StreamReader(this.fileMailAccounts, Encoding.ASCII);
 				String temp="";
 				if((temp=inputFile.ReadLine())!=null)
 				{
-					provEncryptDecryptRSA.FromXmlString(Encoding.ASCII.GetString(Convert.FromBase64String(temp+"\r\n")));
+					// The private key stays in the user's key container; only a file saved before that holds it.
+					String keyXMLFormat=Encoding.ASCII.GetString(Convert.FromBase64String(temp+"\r\n"));
+					if(keyXMLFormat.IndexOf("<D>")!=-1)
+					{
+						provEncryptDecryptRSA.FromXmlString(keyXMLFormat);
+					}
 				
 					while((temp=inputFile.ReadLine())!=null)
 					{
@@ -673,8 +680,8 @@ namespace PreventFakeEmails
 			FileStream outputFile=null;
 			try
 			{
-				provRSAEncryptAndDecryptString=new RSACryptoServiceProvider(this.intEncryptDecryptKeySizeOnRSA);
-				String keyXMLFormat=provRSAEncryptAndDecryptString.ToXmlString(true);
+				provRSAEncryptAndDecryptString=new RSACryptoServiceProvider(this.intEncryptDecryptKeySizeOnRSA, new CspParameters(1, null, this.keyContainerMailAccounts));
+				String keyXMLFormat=provRSAEncryptAndDecryptString.ToXmlString(false);
 				outputFile=new FileStream(this.fileMailAccounts, FileMode.Create);
 				byte[] bufferToWriteInFileKey=Encoding.ASCII.GetBytes(Convert.ToBase64String(Encoding.ASCII.GetBytes(keyXMLFormat))+"\r\n");
 				outputFile.Write(bufferToWriteInFileKey, 0, bufferToWriteInFileKey.Length);
