@@ -969,14 +969,18 @@ namespace PreventFakeEmails
 		}
 		private bool buttonCheckNow_ThreadProc_Go()
 		{
-			this.listViewExtended.Enabled=false;
-			this.buttonAddAccount.Enabled=false;
-			this.buttonDeleteAccount.Enabled=false;
-			this.buttonAddTrustedSendersToFile.Enabled=false;
-			this.buttonCheckNow.Enabled=false;
-			this.numericUpDown.Enabled=false;
-			this.buttonDeleteLogFile.Enabled=false;
-			this.buttonDeleteSavedAnonymousLetters.Enabled=false;
+			// The controls change on the window's own thread: this runs on the start or check thread.
+			this.Invoke(new MethodInvoker(delegate
+			{
+				this.listViewExtended.Enabled=false;
+				this.buttonAddAccount.Enabled=false;
+				this.buttonDeleteAccount.Enabled=false;
+				this.buttonAddTrustedSendersToFile.Enabled=false;
+				this.buttonCheckNow.Enabled=false;
+				this.numericUpDown.Enabled=false;
+				this.buttonDeleteLogFile.Enabled=false;
+				this.buttonDeleteSavedAnonymousLetters.Enabled=false;
+			}));
 			
 			#region declarration of variables for arrays to use in buttonCheckNow_ThreadProc_Go
 			int i,j,k,l;
@@ -1006,14 +1010,17 @@ namespace PreventFakeEmails
 			catch(Exception ex)
 			{
 				this.textBoxResult.Text+="Error is occure while trying to create necessary arrays. The reason is: "+ex.Message+"\r\n";
-				this.listViewExtended.Enabled=true;
-				this.buttonAddAccount.Enabled=true;
-				this.buttonDeleteAccount.Enabled=true;
-				this.buttonAddTrustedSendersToFile.Enabled=true;
-				this.buttonCheckNow.Enabled=true;
-				this.numericUpDown.Enabled=true;
-				this.buttonDeleteLogFile.Enabled=true;
-				this.buttonDeleteSavedAnonymousLetters.Enabled=true;
+				this.Invoke(new MethodInvoker(delegate
+				{
+					this.listViewExtended.Enabled=true;
+					this.buttonAddAccount.Enabled=true;
+					this.buttonDeleteAccount.Enabled=true;
+					this.buttonAddTrustedSendersToFile.Enabled=true;
+					this.buttonCheckNow.Enabled=true;
+					this.numericUpDown.Enabled=true;
+					this.buttonDeleteLogFile.Enabled=true;
+					this.buttonDeleteSavedAnonymousLetters.Enabled=true;
+				}));
 				foreach(ArrayList listtest in this.arraysAnonymousEmailCountry)
 				{
 					listtest.Clear();
@@ -1036,14 +1043,23 @@ namespace PreventFakeEmails
 			#endregion
 
 			#region start check current mailboxes, create big int value what means sum numbers of all mailboxes
-			this.progressBar.Value=0;
-			this.progressBar.Minimum=0;
-			this.progressBar.Maximum=this.listViewExtended.Items.Count*2;
+			this.Invoke(new MethodInvoker(delegate
+			{
+				this.progressBar.Value=0;
+				this.progressBar.Minimum=0;
+				this.progressBar.Maximum=this.listViewExtended.Items.Count*2;
+			}));
 			for(i=0; i<this.listViewExtended.Items.Count;i++)
 			{
-				this.progressBar.Value+=1;
+				this.Invoke(new MethodInvoker(delegate
+				{
+					this.progressBar.Value+=1;
+				}));
 				this.buttonCheckNow_FromMailBoxes(i);
-				this.progressBar.Value+=1;
+				this.Invoke(new MethodInvoker(delegate
+				{
+					this.progressBar.Value+=1;
+				}));
 			}
 
 			int sumNumberOfAnonymousEmails=0;
@@ -1167,14 +1183,17 @@ namespace PreventFakeEmails
 			}
 			#endregion
 			
-			this.listViewExtended.Enabled=true;
-			this.buttonAddAccount.Enabled=true;
-			this.buttonDeleteAccount.Enabled=true;
-			this.buttonAddTrustedSendersToFile.Enabled=true;
-			this.buttonCheckNow.Enabled=true;
-			this.numericUpDown.Enabled=true;
-			this.buttonDeleteLogFile.Enabled=true;
-			this.buttonDeleteSavedAnonymousLetters.Enabled=true;
+			this.Invoke(new MethodInvoker(delegate
+			{
+				this.listViewExtended.Enabled=true;
+				this.buttonAddAccount.Enabled=true;
+				this.buttonDeleteAccount.Enabled=true;
+				this.buttonAddTrustedSendersToFile.Enabled=true;
+				this.buttonCheckNow.Enabled=true;
+				this.numericUpDown.Enabled=true;
+				this.buttonDeleteLogFile.Enabled=true;
+				this.buttonDeleteSavedAnonymousLetters.Enabled=true;
+			}));
 			#region release used arrays
 			foreach(ArrayList listtest in this.arraysAnonymousEmailCountry)
 			{
