@@ -73,6 +73,29 @@ public class CheckTests
 		}
 	}
 
+	[Fact]
+	public void CheckNowGoesOnPastARefusedServerAndReadsLettersWithLinesEndingInADotWhole()
+	{
+		// Their sizes differ by a byte each, so that a read of 1024 bytes ends in ".\r\n" inside one of them.
+		string[] dotted = Enumerable.Range(0, 4).Select(pad => Letter("spammer@bad.test", "from unknown ([203.0.113.5]) by pop.test").Replace("Body\r\n", new string('p', pad) + "\r\n" + string.Concat(Enumerable.Repeat("x.\r\n", 300)))).ToArray();
+		FillMailbox(dotted);
+		using (FormHost host = new FormHost())
+		{
+			host.AddAccount("refused@test", "test", "secret", "127.0.0.2"); // nothing listens there
+			host.AddAccount("box@test", "test", "secret", "localhost");
+			host.Click("buttonCheckNow_Click");
+			host.WaitIdle();
+			Assert.Contains("Error is occure while checking mailbox refused@test. The reason is: Connection refused", host.Result);
+			Assert.Empty(LettersOnServer());
+			string[] archived = Directory.GetFiles("box@test").Select(File.ReadAllText).OrderBy(text => text.Length).ToArray();
+			Assert.Equal(4, archived.Length);
+			for (int i = 0; i < 4; i++)
+			{
+				Assert.Contains(dotted[i], archived[i]);
+			}
+		}
+	}
+
 	static bool IsAnonymous(FormHost host, string letter)
 	{
 		File.WriteAllText("letter.eml", letter);

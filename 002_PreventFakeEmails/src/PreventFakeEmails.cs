@@ -1235,6 +1235,7 @@ namespace PreventFakeEmails
 		{
 			String log="";
 			Socket newSocket=null;
+			FileStream outputFile=null;
 			#region POP3
 			try
 			{
@@ -1287,8 +1288,12 @@ namespace PreventFakeEmails
 					while(true)
 					{
 						numReceived=newSocket.Receive(readBuffer);
+						if(numReceived==0)
+						{
+							throw new Exception();
+						}
 						temp+=Encoding.ASCII.GetString(readBuffer, 0, numReceived);
-						if(temp.EndsWith(".\r\n"))
+						if(temp.EndsWith("\r\n.\r\n"))
 						{
 							break;
 						}
@@ -1304,16 +1309,21 @@ namespace PreventFakeEmails
 						{
 							String[] number=buffer[i].Split(' ');
 							byte[] bufferRetr=Encoding.ASCII.GetBytes("RETR "+number[0]+"\r\n");
-							FileStream outputFile=new FileStream(this.fileIsSpamCurrentLetter, FileMode.Create);
+							outputFile=new FileStream(this.fileIsSpamCurrentLetter, FileMode.Create);
 							newSocket.Send(bufferRetr, 0, bufferRetr.Length, 0);
 							log+=Encoding.ASCII.GetString(bufferRetr);
 							temp="";
 							while(true)
 							{
 								numReceived=newSocket.Receive(readBuffer);
+								if(numReceived==0)
+								{
+									throw new Exception();
+								}
 								outputFile.Write(readBuffer, 0, numReceived);
-								temp=Encoding.ASCII.GetString(readBuffer, 0, numReceived);
-								if(temp.EndsWith(".\r\n"))
+								// The last bytes of the reads before too: the terminator may come split over two reads.
+								temp=temp.Substring(Math.Max(temp.Length-4, 0))+Encoding.ASCII.GetString(readBuffer, 0, numReceived);
+								if(temp.EndsWith("\r\n.\r\n"))
 								{
 									break;
 								}
@@ -1368,7 +1378,7 @@ namespace PreventFakeEmails
 				}
 				catch(System.ArgumentNullException argNullExp)
 				{
-					if(newSocket!=null)
+					if(newSocket!=null && newSocket.Connected)
 					{
 						int numReceived=0;
 						byte[] bufferQuit=Encoding.ASCII.GetBytes("QUIT\r\n");
@@ -1381,10 +1391,11 @@ namespace PreventFakeEmails
 						newSocket.Close();
 					}
 					log+="ArgumentNullException : "+argNullExp.ToString();
+					this.textBoxResult.Text+="Error is occure while checking mailbox "+this.listViewExtended.Items[indexOfMailBoxes].SubItems[0].Text+". The reason is: "+argNullExp.Message+"\r\n";
 				}
 				catch(SocketException sockExp)
 				{
-					if(newSocket!=null)
+					if(newSocket!=null && newSocket.Connected)
 					{
 						int numReceived=0;
 						byte[] bufferQuit=Encoding.ASCII.GetBytes("QUIT\r\n");
@@ -1397,10 +1408,11 @@ namespace PreventFakeEmails
 						newSocket.Close();
 					}
 					log+="SocketException : "+sockExp.ToString();
+					this.textBoxResult.Text+="Error is occure while checking mailbox "+this.listViewExtended.Items[indexOfMailBoxes].SubItems[0].Text+". The reason is: "+sockExp.Message+"\r\n";
 				}
 				catch(Exception exp)
 				{
-					if(newSocket!=null)
+					if(newSocket!=null && newSocket.Connected)
 					{
 						int numReceived=0;
 						byte[] bufferQuit=Encoding.ASCII.GetBytes("QUIT\r\n");
@@ -1413,11 +1425,12 @@ namespace PreventFakeEmails
 						newSocket.Close();
 					}
 					log+="Unexpected exception : "+exp.ToString();
+					this.textBoxResult.Text+="Error is occure while checking mailbox "+this.listViewExtended.Items[indexOfMailBoxes].SubItems[0].Text+". The reason is: "+exp.Message+"\r\n";
 				}
 			}
 			catch(Exception exp)
 			{
-				if(newSocket!=null)
+				if(newSocket!=null && newSocket.Connected)
 				{
 					int numReceived=0;
 					byte[] bufferQuit=Encoding.ASCII.GetBytes("QUIT\r\n");
@@ -1430,8 +1443,13 @@ namespace PreventFakeEmails
 					newSocket.Close();
 				}
 				log+="Unexpected exception : "+exp.ToString();
+				this.textBoxResult.Text+="Error is occure while checking mailbox "+this.listViewExtended.Items[indexOfMailBoxes].SubItems[0].Text+". The reason is: "+exp.Message+"\r\n";
 			}
 			#endregion
+			if(outputFile!=null)
+			{
+				outputFile.Close();
+			}
 		}
 		private bool IsCurrentEmailSpam(String file, int indexOfMailBoxes, bool IsCheckFromFile)
 		{
