@@ -135,6 +135,17 @@ public class CheckTests
 	}
 
 	[Fact]
+	public void LetterWithoutSubjectIsStillChecked()
+	{
+		using (FormHost host = new FormHost())
+		{
+			host.AddAccount("box@test", "test", "secret", "localhost");
+			host.PrepareCheckLists();
+			Assert.True(IsAnonymous(host, Letter("x@bad.test", "from unknown ([203.0.113.5]) by pop.test").Replace("Subject: Hello\r\n", "")));
+		}
+	}
+
+	[Fact]
 	public void RefusedSenderDomainFallsBackToTheDomainItself()
 	{
 		using (FormHost host = new FormHost())

@@ -1517,7 +1517,10 @@ namespace PreventFakeEmails
 					break;
 				}
 			}
-			subject=line.Replace("Subject: ", "");
+			if(line!=null)
+			{
+				subject=line.Replace("Subject: ", "");
+			}
 			if(inputFile!=null)
 			{
 				inputFile.Close();
@@ -1550,7 +1553,7 @@ namespace PreventFakeEmails
 				{
 					if(!line.StartsWith("Received: ") || !line.StartsWith("received: "))
 					{
-						if(line[0]==' '  || line[0]=='\t')
+						if(line.Length>0 && (line[0]==' '  || line[0]=='\t'))
 						{
 							strReceived.Add(line);
 							continue;
@@ -1559,7 +1562,7 @@ namespace PreventFakeEmails
 				}
 				if(flagIsReceivedDetected==true)
 				{
-					if((line[0]!=' '  || line[0]!='\t') && line.IndexOf(": ")!=-1)
+					if(line.Length==0 || ((line[0]!=' '  || line[0]!='\t') && line.IndexOf(": ")!=-1))
 					{
 						break;
 					}
