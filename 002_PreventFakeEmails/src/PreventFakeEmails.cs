@@ -1795,6 +1795,8 @@ namespace PreventFakeEmails
 					{
 						flagIsUnique=false;
 						inputFileTwo=new StreamReader(f);
+						inputFileOne.BaseStream.Position=0;
+						inputFileOne.DiscardBufferedData();
 						while(((tempTwo=inputFileTwo.ReadLine())!=null) && ((tempOne=inputFileOne.ReadLine())!=null))
 						{
 							if(String.Compare(tempTwo, tempOne, true)!=0)
@@ -1804,7 +1806,7 @@ namespace PreventFakeEmails
 							}
 						}
 						inputFileTwo.Close();
-						if(flagIsUnique==true)
+						if(flagIsUnique==false)
 						{
 							break;
 						}
@@ -1904,6 +1906,10 @@ namespace PreventFakeEmails
 			}
 			catch
 			{
+				if(httpWebResponse!=null)
+				{
+					httpWebResponse.Close();
+				}
 				this.textBoxResult.Text+="2.Can't get MX DNS records from Web Server, instead will use only domain from email address!\r\n";
 			}
 			#endregion
