@@ -13,10 +13,7 @@ using System.Drawing;
 using System.ComponentModel;
 using System.Timers;
 using Microsoft.Win32;
-using System;
 using System.Runtime.InteropServices;
-using System.ComponentModel;
-using System.Windows.Forms;
 using System.Collections.Generic;
 
 using DNSLookup;
