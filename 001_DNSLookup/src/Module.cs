@@ -4,6 +4,7 @@ using System;
 using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;
 using System.Security;
+using DNSLookup;
 
 /// <summary>
 /// Native entry points bound with MethodImplOptions.Unmanaged, so calls go straight to native code
@@ -25,7 +26,7 @@ internal static unsafe class Module
 
     [DllImport("dnsapi.dll", ExactSpelling = true)]
     [SuppressUnmanagedCodeSecurity]
-    public static extern int DnsQuery_W(ushort* p0, ushort p1, uint p2, _IP4_ARRAY* p3, _DnsRecord** p4, void** p5);
+    public static extern int DnsQuery_W(ushort* pszName, ushort wType, uint Options, _IP4_ARRAY* pExtra, _DnsRecord** ppQueryResults, void** pReserved);
 
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
@@ -100,23 +101,23 @@ internal static unsafe class Module
     private static void CDNS_Fill(byte* cdns, _DnsRecord* record)
     {
         _DnsRecordData* data = &record->Data;
-        switch (record->wType)
+        switch ((DNS.RecordType)record->wType)
         {
-            case 1:
+            case DNS.RecordType.A:
                 CDNS_SetText(cdns + 8, 20, new System.Net.IPAddress(data->A).ToString());
                 break;
-            case 14:
-            case 17:
+            case DNS.RecordType.MINFO:
+            case DNS.RecordType.RP:
                 CDNS_SetText(cdns + 562, 256, new string(data->MINFO.pNameMailbox));
                 CDNS_SetText(cdns + 1074, 256, new string(data->MINFO.pNameErrorsMailbox));
                 break;
-            case 15:
-            case 18:
-            case 21:
+            case DNS.RecordType.MX:
+            case DNS.RecordType.AFSDB:
+            case DNS.RecordType.RT:
                 CDNS_SetText(cdns + 48, 128, new string(data->MX.pNameExchange));
                 *(ushort*)(cdns + 304) = data->MX.wPreference;
                 break;
-            case 6:
+            case DNS.RecordType.SOA:
                 CDNS_SetText(cdns + 1586, 256, new string(data->SOA.pNamePrimaryServer));
                 CDNS_SetText(cdns + 2098, 512, new string(data->SOA.pNameAdministrator));
                 *(uint*)(cdns + 3124) = data->SOA.dwSerialNo;
@@ -125,13 +126,13 @@ internal static unsafe class Module
                 *(uint*)(cdns + 3136) = data->SOA.dwExpire;
                 *(uint*)(cdns + 3140) = data->SOA.dwDefaultTtl;
                 break;
-            case 33:
+            case DNS.RecordType.SRV:
                 CDNS_SetText(cdns + 3144, 1024, new string(data->SRV.pNameTarget));
                 *(ushort*)(cdns + 5192) = data->SRV.wPriority;
                 *(ushort*)(cdns + 5194) = data->SRV.wWeight;
                 *(ushort*)(cdns + 5196) = data->SRV.wPort;
                 break;
-            case 11:
+            case DNS.RecordType.WKS:
                 CDNS_SetText(cdns + 5198, 20, new System.Net.IPAddress(data->WKS.IpAddress).ToString());
                 cdns[5238] = data->WKS.chProtocol;
                 cdns[5239] = data->WKS.BitMask[0];
